@@ -50,10 +50,12 @@ namespace RegName.Utilities.Serialization
                     var stringBuilder = new StringBuilder();
                     using (var stringWriter = new StringWriter(stringBuilder))
                     {
-                        // Each pass copies the current node and its subtree into the buffer, so
-                        // the whole document is validated once as it is read and reaches the
-                        // serializer as a single string.
-                        while (await xmlReader.ReadAsync())
+                        // Each pass copies the current element and its subtree into the buffer,
+                        // or steps over any other node, and either way moves the reader on, so it
+                        // is read only to reach the first node. The whole document is validated
+                        // once as it is read and reaches the serializer as a single string.
+                        await xmlReader.ReadAsync();
+                        while (!xmlReader.EOF)
                         {
                             await stringWriter.WriteAsync(await xmlReader.ReadOuterXmlAsync());
                         }

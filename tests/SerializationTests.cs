@@ -47,6 +47,16 @@ namespace SerializationTests
         }
 
         [Fact]
+        public async Task DeserializeReadsARootElementThatNoWhitespacePrecedes()
+        {
+            var file = Write("<?xml version=\"1.0\"?><servers xmlns=\"urn:servers\"><server>x</server><server>y</server></servers>");
+
+            var read = await Serialization.Deserialize<Servers>(file, TargetNamespace, Schema, CancellationToken.None);
+
+            Assert.Equal(new[] { "x", "y" }, Assert.IsType<SerializationSuccess<Servers>>(read).Result.Server);
+        }
+
+        [Fact]
         public async Task DeserializeOfAMissingFileFailsWithItsException()
         {
             var read = await Serialization.Deserialize<Servers>(Path.Combine(directory, "missing.xml"), TargetNamespace, Schema, CancellationToken.None);
