@@ -84,9 +84,9 @@ namespace RegName.Utilities.Serialization
         }
 
         /// <summary>
-        /// Serializes the specified object <paramref name="servers"/> to a file <paramref name="file"/>, specifying the document type <paramref name="name"/>, and its subset <paramref name="subset"/>.
+        /// Serializes the specified object <paramref name="obj"/> to a file <paramref name="file"/>, specifying the document type <paramref name="name"/>, and its subset <paramref name="subset"/>.
         /// </summary>
-        public static async Task<SerializationState> Serialize<T>(T servers, string file, string name, string subset, CancellationToken cancellationToken)
+        public static async Task<SerializationState> Serialize<T>(T obj, string file, string name, string subset, CancellationToken cancellationToken)
         {
             var xmlSerializer = new XmlSerializer(typeof(T));
             try
@@ -103,7 +103,7 @@ namespace RegName.Utilities.Serialization
                     // The document type is written before the root element, because a doctype
                     // cannot follow it.
                     await xmlWriter.WriteDocTypeAsync(name, null, null, subset);
-                    xmlSerializer.Serialize(xmlWriter, servers);
+                    xmlSerializer.Serialize(xmlWriter, obj);
                     // Serialization finishes in memory first, so the target file is only opened
                     // and replaced once the writer has produced output without error.
                     using (var fileStream = await Miscellaneous.GetFileStream(file, FileMode.Create, FileAccess.Write, FileShare.Write, cancellationToken))
